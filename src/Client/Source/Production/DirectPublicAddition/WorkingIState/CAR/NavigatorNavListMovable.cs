@@ -1,0 +1,9 @@
+namespace Intel.DAL.Common.IState.Car
+{
+  public class NavigatorNavListMovable : Navigator
+  {
+    internal NavigatorNavListMovable(NodeMarker marker) : base(marker)
+    {
+    }
+  }
+}

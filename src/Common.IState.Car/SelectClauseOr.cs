@@ -1,0 +1,9 @@
+namespace Intel.DAL.Common.IState.Car
+{
+    public class SelectClauseOr
+    {
+        public SelectClauseOr()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Intel.DAL.Common.IState.Car
+{
+    public delegate object DIStateNavFormatter(IStateNav nav);
+}
