@@ -24,7 +24,7 @@ namespace Intel.DAL.Common.IState.Car
       if (parent == null)
         throw new Exception("NavListChildren passed a null or non-CAR parentNavigator");
       // Go for broke instead of trying to see if it's already null
-      this.children = parent.Vertex.Children ?? new List<Shell>();
+      this.children = parent.currentShell.ShellVertex.Children ?? new List<Shell>();
 
       Navigator tempnav = parent.Clone() as Navigator;
       tempnav.MoveToFirstChild();

@@ -360,14 +360,14 @@ namespace Intel.DAL.Common.IState.Car
 
     internal virtual string GetId(EShowFormat format, int navInstance)
     {
-      StringBuilder buf = new StringBuilder(this.ShellVertex.Name);
-      if (!this.ShellVertex.Instances.ContainsIndex(navInstance))
+      StringBuilder buf = new StringBuilder(this.Name);
+      if (!this.Instances.ContainsIndex(navInstance))
       {
-        throw new ArgumentException("instance requested [" + navInstance + "] is not in vertex instances " + this.ShellVertex.instances);
+        throw new ArgumentException("instance requested [" + navInstance + "] is not in vertex instances " + this.Instances);
       }
-      if (this.ShellVertex.Instances.Count > 1 || navInstance != 0)
+      if (this.Instances.Count > 1 || navInstance != 0)
       {
-        buf.Append("[").Append(this.ShellVertex.Instances).Append("]");
+        buf.Append("[").Append(navInstance).Append("]");
       }
       if ((format & EShowFormat.INDICES) != 0 && this.ShellVertex.props.BitIndices != null && this.ShellVertex.props.BitIndices.Count > 1)
       {

@@ -172,7 +172,7 @@ namespace Intel.DAL.Common.IState.Car
                 {
                     if (distributionIntoParent == null)
                     {
-                        distribution = new IndexListOffsetSize63(offsetIntoParent, (this.ShellVertex != null && this.ShellVertex.props.BitIndices != null) ? this.ShellVertex.props.BitIndices.Count : 0);
+                        distribution = new IndexListOffsetSize63(offsetIntoParent + (index * InstanceSpread), (this.ShellVertex != null && this.ShellVertex.props.BitIndices != null) ? this.ShellVertex.props.BitIndices.Count : 0);
                     }
                     else
                     {

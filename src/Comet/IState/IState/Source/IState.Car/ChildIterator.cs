@@ -54,17 +54,10 @@ namespace Intel.DAL.Common.IState.Car
             {
                 if (--currentPosition >= 0)
                 {
-                    if (null != currentNav.currentShell && currentNav.currentShell.OffsetIntoParent > 0)
-                    {
-                        currentNav.currentOffset -= currentNav.currentShell.OffsetIntoParent;
-                    }
-
-                    currentNav.currentShell = children[currentPosition];
-
-                    if (currentNav.currentShell.OffsetIntoParent > 0)
-                    {
-                        currentNav.currentOffset += currentNav.currentShell.OffsetIntoParent;
-                    }
+                    currentNav.currentBinding = parentNav.currentBinding;
+                    currentNav.currentDistribution = parentNav.currentDistribution;
+                    currentNav.currentOffset = parentNav.currentOffset;
+                    children[currentPosition].EnterFromAbove(currentNav, 0);
 
                     return true;
                 }

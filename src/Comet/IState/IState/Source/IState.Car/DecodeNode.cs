@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Intel.DAL.Common.BinaryUtilities;
 using Intel.DAL.Common.IState.Car;
-using Intel.DAL.Common.IState.Lib.PacketDecode;
 
 
 namespace Intel.DAL.Common.IState.Car
@@ -242,11 +241,11 @@ namespace Intel.DAL.Common.IState.Car
                     throw new Exception("IStateDecode navigation trouble --can't Read value for parent " + node.Vertex.Name + 
                         " at '" + (node.DecodeParentKeyBits).ToString() + "'" );
                 }
-                if (!children.TryGetValue((uint)tmpBits, out node))
+                if (!node.TryGetDecodeChild(tmpBits, out node))
                 {
                     break;
                 }
-                Shell tmpShell = node as Shell;
+                Shell tmpShell = node.Vertex as Shell;
                 if (tmpShell == null)
                 {
                     throw new Exception("IStateDecode navigation trouble --vertex/shell issues for node " + node.Vertex.Name + 

@@ -1,0 +1,54 @@
+using System;
+
+namespace Intel.DAL.Common.IState
+{
+    /// <summary>
+    /// The comparison operators of the state navigation language, each also under the other names its callers use.
+    /// </summary>
+    public enum ESnlBinaryOperator
+    {
+        binop_eq2,
+        binop_neq,
+        binop_gt,
+        binop_lt,
+        binop_gte,
+        binop_lte,
+        Equals = binop_eq2,
+        NotEquals = binop_neq,
+        Greater = binop_gt,
+        GreaterThan = binop_gt,
+        Less = binop_lt,
+        LessThan = binop_lt,
+        GreaterOrEqual = binop_gte,
+        GreaterThanOrEqual = binop_gte,
+        LessOrEqual = binop_lte,
+        LessThanOrEqual = binop_lte
+    }
+
+    [Flags]
+    public enum EShowFormat
+    {
+        AsString = 0,
+        Instance = 1,
+        ClassName = 2,
+        ShortDescription = 4,
+        INDICES = 8,
+        MAP = 16
+    }
+
+    public enum EPerm
+    {
+    }
+
+    public enum EAccessEvents
+    {
+    }
+
+    public enum ECustomAccessEvents
+    {
+    }
+
+    public enum ETreeCopyDepRes
+    {
+    }
+}
