@@ -33,13 +33,28 @@ namespace IState.Car.Tests
             return navs.Select(n => n.Path).ToArray();
         }
 
+        private sealed class NameStartsWith : IStatePredicate
+        {
+            private readonly string prefix;
+
+            public NameStartsWith(string prefix)
+            {
+                this.prefix = prefix;
+            }
+
+            public bool Test(IStateNav nav)
+            {
+                return nav.Name.StartsWith(prefix, StringComparison.Ordinal);
+            }
+        }
+
         private static SnlToken[] Predicate(string text)
         {
             return new SnlPredicateParser().parsePredicate("\"" + text + "\"");
         }
 
         [Fact]
-        public void NavListSearch_ByPredicateText_OnBothListKinds()
+        public void NavListSearch_ByPredicateTextValueAndCaller_OnBothListKinds()
         {
             Navigator ctrl = At("unit[0].ctrl"); // en_a 7, en_b 2, mode 5
             foreach (IStateNavList list in new[] { ctrl.GetNextGenNavList(), ctrl.GetNextGenNavListChildren() })
@@ -48,7 +63,23 @@ namespace IState.Car.Tests
                 Assert.Equal(2, list.FindIndexNext("_value > 0x3", 0, -1));
                 Assert.Equal(0, list.FindIndexPrev("_value > 0x3", 2, 0));
                 Assert.Equal(new List<int> { 0, 2 }, list.FindAllIndices("_value > 0x3", 0, -1));
+
+                IStatePredicate enables = new NameStartsWith("en");
+                Assert.Equal(new[] { "en_a", "en_b" }, list.Select(enables, 0, -1).Select(n => n.Name).ToArray());
+                Assert.Equal(1, list.FindIndexNext(enables, 0, -1));
+                Assert.Equal(1, list.FindIndexPrev(enables, 2, 0));
+                Assert.Equal(new List<int> { 0, 1 }, list.FindAllIndices(enables, 0, -1));
             }
+
+            NavListStandard standard = (NavListStandard)ctrl.GetNextGenNavList();
+            ValuePredicate over3 = new ValuePredicate { ComparisonOperator = ESnlBinaryOperator.GreaterThan, ComparisonValue = Bits("0x3") };
+            Assert.Equal(new[] { "en_a", "mode" }, standard.Select(over3, 0, -1).Select(n => n.Name).ToArray());
+            Assert.Equal(2, standard.FindIndexNext(over3, 0, -1));
+            Assert.Equal(0, standard.FindIndexPrev(over3, 2, 0));
+            Assert.Equal(new List<int> { 0, 2 }, standard.FindAllIndices(over3, 0, -1));
+            Dictionary<int, List<ValuePredicate>> byCustomId = new Dictionary<int, List<ValuePredicate>> { { 0, new List<ValuePredicate> { over3 } } };
+            Assert.Equal(new List<int> { 0, 2 }, standard.FindAllIndicesWithCustomId(byCustomId, 0xFF, 0, -1));
+            Assert.Empty(standard.SelectWithCustomId(new Dictionary<int, List<ValuePredicate>> { { 1, new List<ValuePredicate> { over3 } } }, 0xFF, 0, -1));
         }
 
         [Fact]

@@ -72,7 +72,6 @@ namespace Intel.DAL.Common.IState
     public interface IStateNavIterator : IEnumerable<IStateNav>, IEnumerator<IStateNav>
     {
         void AppendNode(IStateNav node);
-        int Count { get; }
         bool MovePrev();
         bool MoveTo(int newposition);
         bool PeekNextNodeId(out string name, out int instance);
