@@ -166,6 +166,7 @@ namespace Intel.DAL.Common.IState.Car
     internal virtual void EnterFromAbove(Navigator nav, int instance)
     {
       nav.currentShell = this;
+      nav.currentInstance = instance;
       if (instance != 0)
         throw new Exception("internal error --can't enter this shell with non-0 instance (this shell doesn't support instances)");
       if (nav.currentBinding != null)
@@ -291,7 +292,7 @@ namespace Intel.DAL.Common.IState.Car
     internal virtual void HelperForTryGetDataBinding (int instance, ref long offset, ref IndexList distribution)
     {
       if (distribution == null)
-        offset += this.offsetIntoParent;
+        distribution = this.Map;
       else
         distribution = distribution.Copy(this.offsetIntoParent);
     }

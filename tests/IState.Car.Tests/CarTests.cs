@@ -31,6 +31,28 @@ namespace IState.Car.Tests
             return nav;
         }
 
+        /// <summary>
+        /// dev (32 bits) holds lane[0] and lane[1] (8 bits each from 0; each holds lo 3:0 and lo borrowed as hi at 4)
+        /// and stat (16 bits at 16) holding en (borrowed at 4) and cnt[0] and cnt[1] (4 bits each from 8).
+        /// </summary>
+        private static IStateNav Dev()
+        {
+            IStateVertex dev = Vertex(32, "dev");
+            IStateVertex lane = Vertex(8, "lane");
+            IStateVertex lo = Vertex(4, "lo");
+            IStateVertex stat = Vertex(16, "stat");
+            IStateVertex borrowed;
+            F.AddChild(lane, lo, "lo", 0);
+            F.AddChildByBorrowing(lane, lo, out borrowed, "hi", 4);
+            F.AddChildByBorrowing(stat, Vertex(4, "en"), out borrowed, "en", 4);
+            F.AddChild(stat, Vertex(4, "cnt"), "cnt", List("1:0"), 8);
+            F.AddChild(dev, lane, "lane", List("1:0"), 0);
+            F.AddChild(dev, stat, "stat", 16);
+            return F.CreateNavAtFirstInstances(dev);
+        }
+
+        private const string DevValue = "0xFEDCBA98"; // lane[0] 0x98, lane[1] 0xBA, stat 0xFEDC: en 0xD, cnt[0] 0xE, cnt[1] 0xF
+
         [Fact]
         public void BuildTree_PlacesChildrenByOffsetInstancesMapsAndBorrowing()
         {
@@ -121,6 +143,56 @@ namespace IState.Car.Tests
         }
 
         [Fact]
+        public void Instances_ReadAndNameTheirOwnBits()
+        {
+            IStateNav stat = Bind(Dev(), Bits(DevValue));
+            Assert.True(stat.MoveToNode("stat"));
+            Assert.Equal("0xFEDC", stat.Read().ToHex());
+            Assert.True(stat.MoveToChild("cnt[1]"));
+            Assert.Equal("0xF", stat.Read().ToHex());
+
+            Navigator lane = (Navigator)Bind(Dev(), Bits(DevValue));
+            Assert.True(lane.MoveToChild("lane[1]"));
+            Assert.Equal("0xBA", lane.Read().ToHex());
+            Assert.Equal("0x98", lane.Clone(0, null).Read().ToHex());
+
+            IStateVertex top = Vertex(8, "top");
+            F.AddChild(top, Vertex(4, "u"), "u", List("3:2"), 0);
+            Navigator nav = (Navigator)F.CreateNavAtFirstInstances(top);
+            Assert.True(nav.Clone().MoveToChild("u[3]"));
+            Assert.True(nav.Clone().MoveToNode("u[3]"));
+            Assert.Equal("top.u[2]", nav.SelectSingleNode("u[2]").Path);
+            Assert.False(nav.Clone().MoveToChild("u[0]"));
+        }
+
+        [Fact]
+        public void BorrowedChildren_KeepTheirOffsetBelowAnInstance()
+        {
+            IStateNav dev = Bind(Dev(), Bits(DevValue));
+            Assert.Equal("0xD", dev.Read("stat.en").ToHex());
+            Assert.Equal("0xB", dev.Read("lane[1].hi").ToHex());
+            Assert.True(dev.MoveToChild("lane[1]") && dev.MoveToChild("hi"));
+            Assert.Equal("dev.lane[1].hi", dev.Path);
+        }
+
+        [Fact]
+        public void Bindings_OnePerInstance_AndTheContainerRootStaysAtTheRoot()
+        {
+            IStateNav dev = Dev();
+            IStateContainer container = F.CreateContainer(dev);
+            foreach (string lane in new[] { "lane[0]", "lane[1]" })
+            {
+                IStateNav at = dev.Clone();
+                Assert.True(at.MoveToChild(lane));
+                F.SetDataStoreBinding(at, Bits(lane == "lane[0]" ? "0x11" : "0x22"), 0);
+            }
+            Assert.Equal("0x11", dev.Read("lane[0]").ToHex());
+            Assert.Equal("0x22", dev.Read("lane[1]").ToHex());
+            Assert.True(dev.MoveToNode("stat"));
+            Assert.Equal("dev", container.Root.Path);
+        }
+
+        [Fact]
         public void Test_ComparesValuesByOperatorMaskAndIndices()
         {
             IStateContainer container;
@@ -206,6 +278,20 @@ namespace IState.Car.Tests
 
             Assert.Equal(new[] { "a", "c" }, nav.SelectChildrenByValue(0, Bits("0x3"), null).Select(n => n.Name).ToArray());
             Assert.Equal(new[] { "b" }, nav.SelectChildrenByValue(0, Bits("0x4"), Bits("0x4")).Select(n => n.Name).ToArray());
+        }
+
+        [Fact]
+        public void SelectChildrenByValue_ReadsFromTheBindingOffsetAndTheBitList()
+        {
+            Navigator reg = Reg();
+            F.CreateContainer(reg);
+            F.SetDataStoreBinding(reg, Bits(RegValue + "00"), 8);
+            Assert.Equal(new[] { "reg.b" }, reg.SelectChildrenByValue(0, Bits("0x3"), null).Select(n => n.Path).ToArray());
+
+            Navigator q = (Navigator)Bind(Reg(), Bits(RegValue));
+            Assert.True(q.MoveToNode("q[1]"));
+            Assert.Equal("0xB", q.Read().ToHex());
+            Assert.Equal(new[] { "reg.q[1].lo" }, q.SelectChildrenByValue(0, Bits("0b11"), null).Select(n => n.Path).ToArray());
         }
 
         [Fact]

@@ -42,6 +42,31 @@ namespace IState.Car.Tests
         }
 
         /// <summary>
+        /// reg (32 bits) holds a (3:0), b (7:4), q[0] and q[1] (4 bits each from bit 8, each holding lo 1:0
+        /// and hi 3:2), s (on the scattered map 23,21,19,17) and al (a borrowed as al at 24).
+        /// </summary>
+        public static Navigator Reg()
+        {
+            IStateVertex reg = Vertex(32, "reg");
+            IStateVertex a = Vertex(4, "a");
+            IStateVertex q = Vertex(4, "q");
+            F.AddChild(q, Vertex(2, "lo"), "lo", 0);
+            F.AddChild(q, Vertex(2, "hi"), "hi", 2);
+            F.AddChild(reg, a, "a", 0);
+            F.AddChild(reg, Vertex(4, "b"), "b", 4);
+            F.AddChild(reg, q, "q", List("1:0"), 8);
+            F.AddChild(reg, Vertex(4, "s"), "s", null, List("23,21,19,17"), null, null);
+            IStateVertex al;
+            F.AddChildByBorrowing(reg, a, out al, "al", 24);
+            return (Navigator)F.CreateNavAtFirstInstances(reg);
+        }
+
+        /// <summary>
+        /// Reg's value: a 0x5, b 0x3, q[0] 0x5, q[1] 0xB, s 0x9, al 0x5.
+        /// </summary>
+        public const string RegValue = "0xC583B535";
+
+        /// <summary>
         /// Binds the tree of root to a new container over data, and returns the root navigator.
         /// </summary>
         public static IStateNav Bind(IStateNav root, BitData data)

@@ -130,9 +130,6 @@ namespace Intel.DAL.Common.IState.Car {
                 res.currentInstance = instance;
             }
             res.currentContainer = this.currentContainer;
-            res.currentBinding = this.currentBinding;
-            res.currentOffset = this.currentOffset;
-            res.currentDistribution = (currentDistribution == null) ? null : currentDistribution.Copy();
             return res;
         }
 
@@ -895,7 +892,7 @@ namespace Intel.DAL.Common.IState.Car {
                 if (currentBinding == null) RefreshCurrentBinding();
                 if (currentBinding != null && currentBinding.Data != null) {
                     var cont = currentBinding.Data;
-                    long absOffset = offset + this.currentOffset;
+                    long absOffset = offset + this.currentOffset + this.currentBinding.Offset + (currentDistribution == null ? 0 : currentDistribution.First);
                     int matchSize = match.BitSize;
                     var children = currentShell.ShellVertex.Children; int childrenCount = children.Count;
                     if (mask == null) {

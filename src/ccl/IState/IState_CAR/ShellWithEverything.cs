@@ -220,9 +220,9 @@ namespace Intel.DAL.Common.IState.Car
             {
                 if (offsetIntoParent >= 0)
                 {
+                    int index = instances.FindIndexPosition(nav.currentInstance);
                     if (nav.currentDistribution == null)
                     {
-                        int index = instances.FindIndexPosition(nav.currentInstance);
                         if (distributionIntoParent == null)
                         {
                             nav.currentOffset += (offsetIntoParent + (index * InstanceSpread));
@@ -241,7 +241,7 @@ namespace Intel.DAL.Common.IState.Car
                     {
                         if (distributionIntoParent == null)
                         {
-                            nav.currentDistribution = nav.currentDistribution.Slice(offsetIntoParent, offsetIntoParent + ((this.ShellVertex != null && this.ShellVertex.props.BitIndices != null) ? this.ShellVertex.props.BitIndices.Count - 1 : 0));
+                            nav.currentDistribution = nav.currentDistribution.Slice(offsetIntoParent + (index * InstanceSpread), offsetIntoParent + (index * InstanceSpread) + ((this.ShellVertex != null && this.ShellVertex.props.BitIndices != null) ? this.ShellVertex.props.BitIndices.Count - 1 : 0));
                         }
                         else
                         {

@@ -88,7 +88,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 if (cur.Name == pName)
                 {
-                    if (cur.InstanceCount > instance)
+                    if (cur.Instances.ContainsIndex(instance))
                     {
                         return cur;
                     }

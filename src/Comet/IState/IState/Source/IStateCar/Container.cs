@@ -126,7 +126,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (ancestralShells.EqualitySubsetTestFromTop(list[i].Ancestry))
+                    if (newAncestry.EqualitySubsetTestFromTop(list[i].Ancestry))
                     {
                         list[i] = entry;
                         return;

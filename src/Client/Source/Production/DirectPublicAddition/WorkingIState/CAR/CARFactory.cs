@@ -76,8 +76,8 @@ namespace Intel.DAL.Common.IState.Car
 
       if (carContainer != null)
       {
-        carContainer.primaryTreeRoot = newTreeRoot;
         newTreeRoot.Container = carContainer;
+        carContainer.primaryTreeRoot = newTreeRoot.Clone();
         return true;
       }
 
