@@ -750,7 +750,7 @@ namespace Intel.DAL.Common.IState.Car
         {
             if (predicate == null) throw new ArgumentNullException("predicate");
             if (endIndex < 0) endIndex = 0;
-            if (fromIndex < 0) fromIndex = this.navigators.Count - 1;
+            if (fromIndex < 0) fromIndex = this.navigators.Count;
 
             for (int index = fromIndex - 1; index >= endIndex; index--)
             {

@@ -101,7 +101,7 @@ namespace Intel.DAL.Common.IState.Car
     private void ValidateFromEndPrev(ref int fromIndex, int endIndex)
     {
       if (fromIndex < 0)
-        fromIndex = children.Count - 1;
+        fromIndex = children.Count;
       else if (fromIndex >= children.Count)
         throw new IndexOutOfRangeException("Invalid fromIndex " 
           + fromIndex
@@ -115,7 +115,7 @@ namespace Intel.DAL.Common.IState.Car
     public IStateNav CreateMovableNav()
     {
       NavigatorNavListMovable ret = (NavigatorNavListMovable)this.parent.CloneAsNavListMovable();
-      ret.currentAncestry = this.ancestry;
+      ret.currentAncestry = this.ancestry.Copy();
       return ret;
     }
 

@@ -295,6 +295,36 @@ namespace IState.Car.Tests
         }
 
         [Fact]
+        public void ChildNavigators_EachHaveTheirOwnAncestry()
+        {
+            Navigator reg = (Navigator)Bind(Reg(), Bits(RegValue));
+            List<IStateNav> qs = reg.GetNextGenNodes("q").ToList();
+            Assert.True(qs[0].MoveToParent());
+            Assert.Equal("reg.q[1]", qs[1].Path);
+            Assert.Equal("0xB", qs[1].Read().ToHex());
+
+            IStateNavList list = reg.GetNextGenNavListChildren();
+            IStateNav first = list.GetNavAt(0), second = list.GetNavAt(1);
+            IStateNav movable = list.CreateMovableNav(), other = list.CreateMovableNav();
+            list.MoveNavTo(movable, 0);
+            list.MoveNavTo(other, 1);
+            Assert.True(first.MoveToParent() && movable.MoveToParent());
+            Assert.Equal("reg.b", second.Path);
+            Assert.Equal("reg.b", other.Path);
+        }
+
+        [Fact]
+        public void MoveNextByValue_TestsEachChildsOwnValue()
+        {
+            foreach (var (op, value) in new[] { (ESnlBinaryOperator.Equals, "0x3"), (ESnlBinaryOperator.LessThan, "0x4") })
+            {
+                ChildIterator it = (ChildIterator)Bind(Reg(), Bits(RegValue)).GetNextGenNodes();
+                Assert.True(it.MoveNext(new ValuePredicate { Indices = List("3:0"), ComparisonOperator = op, ComparisonValue = Bits(value) }));
+                Assert.Equal("b", it.Current.Name);
+            }
+        }
+
+        [Fact]
         public void NextGenViews_FormatReadAndMapEachChild()
         {
             IStateContainer container;

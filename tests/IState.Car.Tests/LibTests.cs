@@ -61,6 +61,19 @@ namespace IState.Car.Tests
         }
 
         [Fact]
+        public void CreateTreeFromXml_ReadsJustTheElementAtAPositionedReader()
+        {
+            string xml = "<trees><other/><V _name='r' _indices='7:0'><V _name='f' _indices='3:0' _map='7:4'/></V></trees>";
+            using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+            {
+                Assert.True(reader.ReadToFollowing("V"));
+                IStateNav tree = TestTrees.F.CreateTreeFromXml(reader);
+                Assert.True(tree.MoveToChild("f"));
+                Assert.Equal("r.f", tree.Path);
+            }
+        }
+
+        [Fact]
         public void SavedNavigator_ReadsWhatItReadBefore()
         {
             IStateNav nav = At(BoundSoc(), "unit[1]", "ctrl");

@@ -83,6 +83,34 @@ namespace IState.Car.Tests
         }
 
         [Fact]
+        public void FindIndexPrev_FromTheEnd_ReachesTheLastIndex()
+        {
+            Navigator reg = Reg(); // a, b, q, s, al
+            IStatePredicate al = new NameStartsWith("al");
+            Assert.Equal(4, reg.GetNextGenNavListChildren().FindIndexPrev("_name == 'al'", -1, 0));
+            Assert.Equal(4, reg.GetNextGenNavListChildren().FindIndexPrev(al, -1, 0));
+            Assert.Equal(4, reg.GetNextGenNavList().FindIndexPrev(al, -1, 0));
+        }
+
+        [Fact]
+        public void DescendentMaps_AtAnInstanceOtherThan0_AreShiftedToIt()
+        {
+            IStateVertex chip = Vertex(64, "chip");
+            IStateVertex core = Vertex(16, "core");
+            F.AddChild(core, Vertex(4, "lvl"), "lvl", 8);
+            F.AddChild(core, Vertex(3, "sc"), "sc", null, List("15,13,6"), null, null);
+            F.AddChild(chip, core, "core", List("2:0"), 0);
+            Navigator nav = (Navigator)F.CreateNavAtFirstInstances(chip);
+            IndexList map;
+            Assert.True(nav.TryGetDescendentMap("core[1].lvl", out map));
+            Assert.Equal("27:24", map.ToString());
+            Assert.True(nav.TryGetDescendentMap("core[2].sc", out map));
+            Assert.Equal("47,45,38", map.ToString());
+            Assert.True(nav.MoveToNode("core[1].lvl"));
+            Assert.Equal("27:24", QuickSearchBuilder.BuildIndexList(nav).ToString());
+        }
+
+        [Fact]
         public void DescendentMapsAndNames_FollowPathsBelowTheNode()
         {
             Navigator soc = BoundSoc();
@@ -186,6 +214,16 @@ namespace IState.Car.Tests
             Assert.True(SnlParser.TestPredicate(unit, Predicate("_name == 'unit' && _instance == 1 && _customid == 0")));
             Assert.True(SnlParser.TestPredicate(unit, Predicate("ctrl.mode >= 3 && status != 0xABCC && ctrl.mode < 0b100")));
             Assert.False(SnlParser.TestPredicate(unit, Predicate("nothing == 0 || _name > 'unit'")));
+        }
+
+        [Fact]
+        public void Predicate_OnANodeWithoutAValue_PassesNoComparison()
+        {
+            Navigator reg = Reg();
+            F.AddChild(reg.Vertex, Vertex(4, "ad"), "ad", null, null, null, null); // adopted: no value
+            Bind(reg, Bits(RegValue));
+            Assert.Equal(new[] { "reg.a", "reg.q[0]", "reg.q[1]", "reg.s", "reg.al" }, Paths(reg.FindAllDown(new SnlNodeInfo("*"), "", Predicate("_value > 0x3"), null)));
+            Assert.False(SnlParser.TestPredicate(reg, Predicate("ad > 0x3")));
         }
 
         [Fact]

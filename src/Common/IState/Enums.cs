@@ -15,13 +15,9 @@ namespace Intel.DAL.Common.IState
         binop_lte,
         Equals = binop_eq2,
         NotEquals = binop_neq,
-        Greater = binop_gt,
         GreaterThan = binop_gt,
-        Less = binop_lt,
         LessThan = binop_lt,
-        GreaterOrEqual = binop_gte,
         GreaterThanOrEqual = binop_gte,
-        LessOrEqual = binop_lte,
         LessThanOrEqual = binop_lte
     }
 

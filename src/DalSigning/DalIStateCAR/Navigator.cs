@@ -68,7 +68,7 @@ namespace Intel.DAL.Common.IState.Car {
 
         internal Navigator(Shell shell, AncestralShells ancestry, int instance) {
             currentShell = shell;
-            this.currentAncestry = ancestry;
+            this.currentAncestry = new AncestralShells(ancestry);
             if (!currentShell.Instances.ContainsIndex(instance)) throw new ArgumentException("cannot clone navigator with instance Override "
                                                                                            + instance
                                                                                            + " because it is not a valid instance for the current vertex "

@@ -30,7 +30,8 @@ namespace Intel.DAL.Common.IState.Lib
         /// </summary>
         public IStateNav CreateTreeFromXml(XmlReader reader)
         {
-            XElement root = XElement.Load(reader);
+            reader.MoveToContent();
+            XElement root = (XElement)XNode.ReadFrom(reader);
             if (root.Name != "V")
             {
                 throw new XmlException("A tree's root element must be <V>, not <" + root.Name + ">.");

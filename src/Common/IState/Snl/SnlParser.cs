@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Intel.DAL.Common.BinaryUtilities;
+using Intel.DAL.Common.IState.Lib;
 using Intel.DAL.Common.Utils;
 
 namespace Intel.DAL.Common.IState.Snl
@@ -88,10 +89,10 @@ namespace Intel.DAL.Common.IState.Snl
             {
                 DataStore left = token.Left switch
                 {
-                    "_value" => nav.Read(),
+                    "_value" => StateNav.TryRead(nav),
                     "_customid" => Number(nav.CustomId),
                     "_instance" => Number(nav.Instance),
-                    _ => nav.Read(token.Left)
+                    _ => ReadAt(nav, token.Left)
                 };
                 if (left == null)
                 {
@@ -108,6 +109,12 @@ namespace Intel.DAL.Common.IState.Snl
                 ESnlBinaryOperator.GreaterThanOrEqual => order >= 0,
                 _ => order <= 0
             };
+        }
+
+        private static DataStore ReadAt(IStateNav nav, string path)
+        {
+            IStateNav at = nav.Clone();
+            return at.MoveToNode(path) ? StateNav.TryRead(at) : null;
         }
 
         private static BitData Number(int value)

@@ -74,8 +74,7 @@ namespace Intel.DAL.Common.IState.Snl
             {
                 return Enumerable.Empty<IStateNav>();
             }
-            // GetNextGenNodes(name) gives its navigators one shared ancestry: clone before any moves.
-            return nav.GetNextGenUniqueNames().SelectMany(name => nav.GetNextGenNodes(name).Select(c => c.Clone()));
+            return nav.GetNextGenUniqueNames().SelectMany(name => nav.GetNextGenNodes(name));
         }
 
         internal static Func<IStateNav, bool> Matcher(ISnlNodeInfo info, bool emptyPatternMatchesAll)

@@ -239,7 +239,7 @@ namespace Intel.DAL.Common.IState.Car
         {
             if (1 == predicate.Indices.RangeCount && predicate.Indices.IsAscending) //ready to support standard Read()-able case
             {
-                if (currentNav.HasBinding)
+                if (parentNav.HasBinding)
                     return this.MoveNextAlreadyBound(predicate);
                 else
                     throw new NotSupportedException("MoveNext() with predicate does not yet support having a parent without a binding");
@@ -249,82 +249,14 @@ namespace Intel.DAL.Common.IState.Car
 
         bool MoveNextAlreadyBound(ValuePredicate predicate)
         {
-            BitData parentData = (parentNav.currentBinding.Data as BitData);
-            int parentOffset = parentNav.currentBinding.Offset;
-            int range0Count = predicate.Indices.Count;
-
-            int count;
-
-            switch (predicate.ComparisonOperator)
+            while (this.MoveNext())
             {
-                case ESnlBinaryOperator.NotEquals:
-                    if (null == predicate.ComparisonMask)
-                    {
-                        while (this.MoveNext())
-                        {
-                            if (parentData.Compare(parentOffset, range0Count, predicate.ComparisonValue, 0, range0Count) != 0)
-                            {
-                                return true;
-                            }
-                        }
-                    }
-                    else
-                    {
-                        throw new NotSupportedException("MoveNext() with predicate does not yet support with a Mask compare");
-                    }
-                    goto case ESnlBinaryOperator.Greater;
-
-                case ESnlBinaryOperator.Equals:
-                    if (null == predicate.ComparisonMask)
-                    {
-                        while (this.MoveNext())
-                        {
-                            if (parentData.Compare(parentOffset, range0Count, predicate.ComparisonValue, 0, range0Count) == 0)
-                            {
-                                return true;
-                            }
-                        }
-                    }
-                    else
-                    {
-                        throw new NotSupportedException("MoveNext() with predicate does not yet support with a Mask compare");
-                    }
-                    goto case ESnlBinaryOperator.Greater;
-
-                case ESnlBinaryOperator.Greater:
-                case ESnlBinaryOperator.Less:
-                case ESnlBinaryOperator.GreaterOrEqual:
-                case ESnlBinaryOperator.LessOrEqual:
-                    lock (children)
-                    {
-                        count = children.Count;
-                        if (++currentPosition < count)
-                        {
-                            if (null != currentNav.currentShell && currentNav.currentShell.OffsetIntoParent > 0)
-                            {
-                                currentNav.currentOffset -= currentNav.currentShell.OffsetIntoParent;
-                            }
-
-                            currentNav.currentShell = children[currentPosition];
-
-                            if (currentNav.currentShell.OffsetIntoParent > 0)
-                            {
-                                currentNav.currentOffset += currentNav.currentShell.OffsetIntoParent;
-                            }
-
-                            return true;
-                        }
-                        else
-                        {
-                            currentNav.currentShell = null; //ensures automatic invalid semantic
-                            currentNav.currentBinding = null; // this also ensures "invalid" state
-
-                            return false;
-                        }
-                    }
-                default:
-                    throw new ArgumentOutOfRangeException();
+                if (currentNav.Test(predicate))
+                {
+                    return true;
+                }
             }
+            return false;
         }
 
         public void Reset()

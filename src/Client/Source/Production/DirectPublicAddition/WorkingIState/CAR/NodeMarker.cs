@@ -143,7 +143,9 @@ namespace Intel.DAL.Common.IState.Car
     {
       get
       {
-        return this.currentShell.Map;
+        int position;
+        IndexList map = this.currentShell.Map;
+        return (map != null && this.currentShell.TryGetInstancePosition(this.currentInstance, out position)) ? map.Copy(position * this.currentShell.InstanceSpread) : map;
       }
     }
 
