@@ -61,13 +61,14 @@ namespace Intel.DAL.Common.IState.Lib
         }
 
         /// <summary>
-        /// What nav reads, or null when it reads nothing (no container, or no binding at or above it).
+        /// What nav (or, given a path, the node the path names from nav) reads, or null when it reads
+        /// nothing (no such node, no container, or no binding at or above it).
         /// </summary>
-        internal static DataStore TryRead(IStateNav nav)
+        internal static DataStore TryRead(IStateNav nav, string path = null)
         {
             try
             {
-                return nav.Read();
+                return path == null ? nav.Read() : nav.Read(path);
             }
             catch (NotImplementedException)
             {

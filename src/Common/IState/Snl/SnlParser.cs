@@ -92,7 +92,7 @@ namespace Intel.DAL.Common.IState.Snl
                     "_value" => StateNav.TryRead(nav),
                     "_customid" => Number(nav.CustomId),
                     "_instance" => Number(nav.Instance),
-                    _ => ReadAt(nav, token.Left)
+                    _ => StateNav.TryRead(nav, token.Left)
                 };
                 if (left == null)
                 {
@@ -109,12 +109,6 @@ namespace Intel.DAL.Common.IState.Snl
                 ESnlBinaryOperator.GreaterThanOrEqual => order >= 0,
                 _ => order <= 0
             };
-        }
-
-        private static DataStore ReadAt(IStateNav nav, string path)
-        {
-            IStateNav at = nav.Clone();
-            return at.MoveToNode(path) ? StateNav.TryRead(at) : null;
         }
 
         private static BitData Number(int value)
