@@ -105,6 +105,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 position++;
                 r = position < list.Count;
+                if (!r) position = list.Count;
             }
             return r;
         }
@@ -154,6 +155,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 position--;
                 r = position >= 0;
+                if (!r) position = -1;
             }
             return r;
         }
@@ -492,6 +494,7 @@ namespace Intel.DAL.Common.IState.Car
         public int FindIndexPrev(string snlPredicate, int fromIndex, int endIndex)
         {
             if (endIndex < 0) endIndex = 0;
+            if (fromIndex < 0) fromIndex = this.navigators.Count;
             SnlToken[] tokens = GetTokens(snlPredicate);
             for (int index = fromIndex - 1; index >= endIndex; index--)
             {
@@ -513,6 +516,7 @@ namespace Intel.DAL.Common.IState.Car
         public int FindIndexPrev(ValuePredicate valuePredicate, int fromIndex, int endIndex)
         {
             if (endIndex < 0) endIndex = 0;
+            if (fromIndex < 0) fromIndex = this.navigators.Count;
             for (int index = fromIndex - 1; index >= endIndex; index--)
             {
                 try

@@ -321,7 +321,7 @@ namespace Intel.DAL.Common.IState.Car
     {
       sb.Append(indent);
       sb.Append(this.Name);
-      sb.Append("(").Append(this.Properties.BitIndices.ToString()).Append(")");
+      sb.Append("(").Append(this.Properties.BitIndices).Append(")");
       if (this.Map != null)
         sb.Append("{").Append(this.Map.ToString()).Append("}");
       sb.AppendLine();

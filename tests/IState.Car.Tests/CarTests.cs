@@ -17,6 +17,25 @@ namespace IState.Car.Tests
         }
 
         /// <summary>
+        /// A nav list that is a List&lt;IStateNav&gt;, the kind UpdateNextGenNavList appends to.
+        /// </summary>
+        private sealed class AppendableNavList : List<IStateNav>, IStateNavList
+        {
+            public IStateNav GetNavAt(int index) { return this[index]; }
+            public IStateNav CreateMovableNav() { throw new NotSupportedException(); }
+            public void MoveNavTo(IStateNav nav, int index) { throw new NotSupportedException(); }
+            public IStateNavIterator CreateIteratorAt(int index) { throw new NotSupportedException(); }
+            public IStateNavList Select(string snlPredicate, int startIndex, int endIndex) { throw new NotSupportedException(); }
+            public int FindIndexNext(string snlPredicate, int fromIndex, int endIndex) { throw new NotSupportedException(); }
+            public int FindIndexPrev(string snlPredicate, int fromIndex, int endIndex) { throw new NotSupportedException(); }
+            public List<int> FindAllIndices(string snlPredicate, int startIndex, int endIndex) { throw new NotSupportedException(); }
+            public IStateNavList Select(IStatePredicate predicate, int startIndex, int endIndex) { throw new NotSupportedException(); }
+            public int FindIndexNext(IStatePredicate predicate, int fromIndex, int endIndex) { throw new NotSupportedException(); }
+            public int FindIndexPrev(IStatePredicate predicate, int fromIndex, int endIndex) { throw new NotSupportedException(); }
+            public List<int> FindAllIndices(IStatePredicate predicate, int startIndex, int endIndex) { throw new NotSupportedException(); }
+        }
+
+        /// <summary>
         /// reg (32 bits) with lo at 3:0 (by offset), hi mapped to 11:8 and scat mapped to 15,13,6, bound to 32 bits.
         /// </summary>
         private static IStateNav Register(out IStateContainer container)
@@ -163,6 +182,9 @@ namespace IState.Car.Tests
             Assert.True(nav.Clone().MoveToNode("u[3]"));
             Assert.Equal("top.u[2]", nav.SelectSingleNode("u[2]").Path);
             Assert.False(nav.Clone().MoveToChild("u[0]"));
+
+            F.AddChild(top, Vertex(2, "v"), "v", List("3"), List("7,5"), null, null);
+            Assert.Equal("top.v[3]", nav.SelectSingleNode("v[3]").Path);
         }
 
         [Fact]
@@ -245,6 +267,21 @@ namespace IState.Car.Tests
             Assert.True(it.MoveTo(2));
             Assert.Equal("0x9", it.Current.Read().ToHex());
             Assert.False(it.MoveNext());
+
+            foreach (IStateNavIterator ends in new[] { ctrl.GetNextGenNodes(), ((Navigator)ctrl).GetNextGenNavListStandard().CreateIteratorAt(0) })
+            {
+                Assert.False(ends.MovePrev());
+                Assert.True(ends.MoveNext());
+                Assert.Equal("en_a", ends.Current.Name);
+                while (ends.MoveNext()) { }
+                Assert.False(ends.MoveNext());
+                Assert.True(ends.MovePrev());
+                Assert.Equal("mode", ends.Current.Name);
+            }
+
+            AppendableNavList appendable = new AppendableNavList { ((Navigator)ctrl).GetNextGenNavList().GetNavAt(0) };
+            ((Navigator)ctrl).UpdateNextGenNavList(appendable);
+            Assert.Equal(new[] { "en_a", "en_b", "mode" }, appendable.Select(n => n.Name).ToArray());
 
             ChildIterator matching = (ChildIterator)ctrl.GetNextGenNodes();
             Assert.True(matching.MoveNext(new ValuePredicate { Indices = List("3:0"), ComparisonOperator = ESnlBinaryOperator.Equals, ComparisonValue = Bits("0x3") }));

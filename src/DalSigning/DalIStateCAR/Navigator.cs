@@ -294,7 +294,7 @@ namespace Intel.DAL.Common.IState.Car {
                 long len = this.currentShell.BitIndices.LongCount;
                 if (currentDistribution != null) {
                     IndexList distrib = currentDistribution;
-                    if (currentBinding.Offset > 0) { distrib = distrib.Copy(this.currentBinding.Offset); }
+                    if (currentOffset + currentBinding.Offset > 0) { distrib = distrib.Copy(this.currentOffset + this.currentBinding.Offset); }
                     return currentBinding.Data.Copy(distrib);
                 }
                 return currentBinding.Data.Read(currentOffset + this.currentBinding.Offset, len);
@@ -828,7 +828,7 @@ namespace Intel.DAL.Common.IState.Car {
                 if (currentBinding == null) RefreshCurrentBinding();
                 if (currentBinding != null && currentBinding.Data != null) {
                     var cont = currentBinding.Data;
-                    long absOffset = offset + this.currentOffset;
+                    long absOffset = offset + this.currentOffset + this.currentBinding.Offset + (currentDistribution == null ? 0 : currentDistribution.First);
                     int matchSize = match.BitSize;
                     var children = currentShell.ShellVertex.Children; int childrenCount = children.Count;
                     if (mask != null) {
@@ -1179,7 +1179,7 @@ namespace Intel.DAL.Common.IState.Car {
             List<IStateNav> lnav = list as List<IStateNav>;
             if (lnav == null) throw new NotSupportedException("UpdateNextGenNavList only works on List<IStateNav> lists right now");
             if (currentShell.ShellVertex.Children != null) {
-                for (int i = lnav.Count - 1; i < currentShell.ShellVertex.Children.Count; i++) {
+                for (int i = lnav.Count; i < currentShell.ShellVertex.Children.Count; i++) {
                     Navigator c = (Navigator)(this.Clone());
                     if (c.MoveToChild(i)) lnav.Add(c);
                 }

@@ -20,6 +20,7 @@ namespace Intel.DAL.Common.IState.Car
     internal override Shell Clone(bool keepMap)
     {
       ShellForRoot result = new ShellForRoot(this.ShellVertex);
+      result.instances = this.instances;
       if (keepMap)
       {
         result.offsetIntoParent = this.offsetIntoParent;

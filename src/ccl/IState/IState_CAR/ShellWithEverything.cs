@@ -103,7 +103,7 @@ namespace Intel.DAL.Common.IState.Car
         }
         internal override string GetId(int instance)
         {
-            if ((instance >= 0) && (instance < instances.Count))
+            if (instances.ContainsIndex(instance))
             {
                 if ((instances.Count > 1) || (instance != 0))
                 {
@@ -229,7 +229,7 @@ namespace Intel.DAL.Common.IState.Car
                         }
                         else
                         {
-                            nav.currentDistribution = distributionIntoParent.Copy(nav.currentOffset);
+                            nav.currentDistribution = distributionIntoParent.Copy(nav.currentOffset + offsetIntoParent);
                             nav.currentOffset = 0;
                             if (index > 0)
                             {
@@ -245,7 +245,7 @@ namespace Intel.DAL.Common.IState.Car
                         }
                         else
                         {
-                            nav.currentDistribution = nav.currentDistribution.Slice(distributionIntoParent);
+                            nav.currentDistribution = nav.currentDistribution.Slice(distributionIntoParent.Copy(offsetIntoParent));
                         }
                     }
                 }

@@ -46,7 +46,7 @@ namespace Intel.DAL.Common.IState.Car
         public string _PrettyPrint(StringBuilder sb, string indent)
         {
             sb.Append(indent);
-            sb.Append(Name); sb.Append("(").Append(Properties.BitIndices.ToString()).AppendLine(")");
+            sb.Append(Name); sb.Append("(").Append(Properties.BitIndices).AppendLine(")");
             if (Children != null)
             {
                 indent = indent + "  ";
@@ -221,7 +221,7 @@ namespace Intel.DAL.Common.IState.Car
 
         public Vertex Clone(bool deep)
         {
-            Vertex rv = new Vertex(name, props.Clone());
+            Vertex rv = new Vertex(name, instances, props.Clone());
             if (deep && (children != null))
             {
                 foreach (Shell victim in children)
@@ -259,8 +259,11 @@ namespace Intel.DAL.Common.IState.Car
         {
             if (!IsPetrified)
             {
-                childNodeCount -= victim.InstanceCount;
-                return children.Remove(victim);
+                if (children != null && children.Remove(victim))
+                {
+                    childNodeCount -= victim.InstanceCount;
+                    return true;
+                }
             }
             return false;
         }
@@ -283,7 +286,7 @@ namespace Intel.DAL.Common.IState.Car
         }
         internal virtual Shell[] GetChildren()
         {
-            return children.ToArray();
+            return children == null ? new Shell[0] : children.ToArray();
         }
 
 

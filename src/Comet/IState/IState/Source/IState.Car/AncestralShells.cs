@@ -283,7 +283,7 @@ namespace Intel.DAL.Common.IState.Car
 
             for (int i = 0; i < shells.Count; i++)
             {
-                if (shells[i] != test.shells[i])
+                if (!object.Equals(shells[i], test.shells[i]))
                 {
                     return false;
                 }

@@ -63,6 +63,7 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 else
                 {
+                    currentPosition = -1;
                     currentNav.currentShell = null; //ensures automatic invalid semantic
                     currentNav.currentBinding = null; // this also ensures "invalid" state
 
@@ -178,6 +179,7 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 else
                 {
+                    currentPosition = count;
                     currentNav.currentShell = null; //ensures automatic invalid semantic
                     currentNav.currentBinding = null; // this also ensures "invalid" state
 

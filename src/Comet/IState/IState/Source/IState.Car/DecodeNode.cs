@@ -95,7 +95,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 DecodeNode childParent = todo.Dequeue();
                 string tmpParentKeyBitsStr = "";
-                if (childParent == null || childParent.shell.ShellVertex.props.Tags == null || childParent.shell.ShellVertex.props.Tags.TryGetValue(ISTATEDECODE_PARENT_KEY_TAG, out tmpParentKeyBitsStr))
+                if (childParent == null || (childParent.shell.ShellVertex.props.Tags != null && childParent.shell.ShellVertex.props.Tags.TryGetValue(ISTATEDECODE_PARENT_KEY_TAG, out tmpParentKeyBitsStr)))
                 {
                    
                     IndexList myParentKeyBits = new IndexListStandard(tmpParentKeyBitsStr, EIndexListFactorySide.Standard);

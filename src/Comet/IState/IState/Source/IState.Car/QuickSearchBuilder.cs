@@ -7,7 +7,7 @@ namespace Intel.DAL.Common.IState.Car
     {
         public static IndexList BuildIndexList(IStateNav navigator)
         {
-            Navigator nav = navigator as Navigator;
+            Navigator nav = navigator == null ? null : navigator.Clone() as Navigator;
             if (nav == null)
             {
                 throw new Exception("non-Car or null nav");

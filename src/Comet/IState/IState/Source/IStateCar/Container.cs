@@ -69,7 +69,7 @@ namespace Intel.DAL.Common.IState.Car
             IStateNav tree;
             if (this.supplementaryTrees != null && this.supplementaryTrees.TryGetValue(name, out tree))
             {
-                return tree;
+                return tree.Clone();
             }
             return null;
         }

@@ -12,7 +12,7 @@ namespace Intel.DAL.Common.IState.Car
 
         private List<IStateGateKey> navKeys;
 
-        internal Dictionary<Shell, List<BindingEntry>> bindingTable;
+        internal Dictionary<Shell, List<BindingEntry>> bindingTable = new Dictionary<Shell, List<BindingEntry>>();
 
         public string Name
         {
@@ -82,7 +82,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (ancestralShells.EqualitySubsetTestFromTop(list[i].Ancestry))
+                    if (newAncestry.EqualitySubsetTestFromTop(list[i].Ancestry))
                     {
                         list[i] = entry;
                         return;

@@ -202,6 +202,7 @@ namespace Intel.DAL.Common.IState.Car
 			if (map2Parent.RangeCount > 1 || !map2Parent.IsAscending)
 			{
 				this.AddChild(parent, child, name, map2Parent);
+				((ShellWithEverything)((Vertex)child).rootShell).instances = instances ?? IndexListConsts.SINGLE_0;
 				return;
 			}
 			else // we have contiguous, ascending map so we can call the simpler AddChild overload...
@@ -701,7 +702,7 @@ namespace Intel.DAL.Common.IState.Car
     {
       XmlTextReader reader = new XmlTextReader(new StringReader(xml));
       reader.XmlResolver = null;
-      return this.CreateTreeFromXml(reader);
+      return this.CreateTreeFromXml(reader, container);
     }
 
     public IStateNav CreateTreeFromXml(XmlReader reader)
@@ -712,7 +713,9 @@ namespace Intel.DAL.Common.IState.Car
     public IStateNav CreateTreeFromXml(XmlReader reader, IStateContainer container)
     {
       // for now we'll keep using 63 BitMaps just to make sure that things work well.
-      return new Intel.DAL.Common.IState.Lib.TreeXmlParser(this) { Use63BitMaps = true }.CreateTreeFromXml(reader);
+      IStateNav tree = new Intel.DAL.Common.IState.Lib.TreeXmlParser(this) { Use63BitMaps = true }.CreateTreeFromXml(reader);
+      tree.Container = container;
+      return tree;
     }
     #endregion
 
