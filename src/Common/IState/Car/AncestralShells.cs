@@ -17,12 +17,12 @@ namespace Intel.DAL.Common.IState.Car
             }
             public override bool Equals(object obj)
             {
-                ShellForAncestralInstanceTracking aliasShell = obj as ShellForAncestralInstanceTracking;
-                if (aliasShell == null)
+                ShellForAncestralInstanceTracking instanceShell = obj as ShellForAncestralInstanceTracking;
+                if (instanceShell == null)
                 {
                     return false;
                 }
-                return aliasShell.offsetIntoParent == this.offsetIntoParent;
+                return instanceShell.offsetIntoParent == this.offsetIntoParent;
             }
             public override int GetHashCode()
             {
@@ -87,7 +87,7 @@ namespace Intel.DAL.Common.IState.Car
         }
 
         //This is very tricky method
-        // the ancestralInstancesOverrideFomTip must jive with the number of ShellMarkers in the shells at the same iteration level
+        // the ancestralInstancesOverrideFromTip must jive with the number of ShellMarkers in the shells at the same iteration level
         //   so, allows "logical" re-iterations instead of "equal" iterations when comparing ancestral "lists"
         internal AncestralShells Copy(int[] ancestralInstancesOverrideFromTip)
         {
@@ -98,7 +98,7 @@ namespace Intel.DAL.Common.IState.Car
                 throw new ArgumentException("ancestralInstancesOverrideFromTip has too many entries");
             }
 
-            int orEqualsAlsoWork = 0;
+            int overrideIndex = 0;
             int i = 0;
             //speed up the front until the count jives
             for (; i < shells.Count; i++)
@@ -122,7 +122,7 @@ namespace Intel.DAL.Common.IState.Car
             {
                 if (!(shells[i] is ShellForAncestralInstanceTracking))
                 {
-                    newAncestry.Push(shells[i], ancestralInstancesOverrideFromTip[orEqualsAlsoWork++]);
+                    newAncestry.Push(shells[i], ancestralInstancesOverrideFromTip[overrideIndex++]);
                 }
 
                 i++;

@@ -172,7 +172,7 @@ namespace Intel.DAL.Common.IState.Car
     }
 
     /// <summary>
-    /// Dilution
+    /// Edge
     /// </summary>
     public IStateEdge Edge
     {

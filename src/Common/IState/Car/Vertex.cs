@@ -224,9 +224,9 @@ namespace Intel.DAL.Common.IState.Car
             Vertex rv = new Vertex(name, instances, props.Clone());
             if (deep && (children != null))
             {
-                foreach (Shell victim in children)
+                foreach (Shell child in children)
                 {
-                    Shell curClone = victim.Clone(true);
+                    Shell curClone = child.Clone(true);
                     rv.AddChild(curClone);
                 }
             }
@@ -234,14 +234,14 @@ namespace Intel.DAL.Common.IState.Car
         }
 
 
-        internal void AddChild(Shell np)
+        internal void AddChild(Shell child)
         {
             if (children == null)
             {
                 children = new List<Shell>();
             }
-            children.Add(np);
-            childNodeCount += np.InstanceCount;
+            children.Add(child);
+            childNodeCount += child.InstanceCount;
         }
 
         public virtual bool RemoveChildAt(int index)
