@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Intel.DAL.Common.BinaryUtilities;
-using Intel.DAL.Common.IState.Car;
 
 
 namespace Intel.DAL.Common.IState.Car
@@ -155,7 +154,7 @@ namespace Intel.DAL.Common.IState.Car
         }
 
         // vertexInterface
-        public IStateVertex Vertex { get { return (IStateVertex)shell; } }
+        public IStateVertex Vertex { get { return shell; } }
         public bool IsDecodeParent { get { return (children != null); } }
         public bool IsDecodeChild { get { return (parent != null); } }
 
@@ -204,7 +203,6 @@ namespace Intel.DAL.Common.IState.Car
             {
                 IndexList indices = node.DecodeParentKeyBits.Copy(offset);
                 BitData tmpBits = (BitData)data.Read(indices);
-                uint value = (uint)tmpBits;
                 //retrieve child at that slot and return it recursively
                 if (!node.TryGetDecodeChild(tmpBits, out node))
                 {

@@ -114,7 +114,7 @@ namespace Intel.DAL.Common.IState.Car
 
     public IStateNav CreateMovableNav()
     {
-      NavigatorNavListMovable ret = (NavigatorNavListMovable)this.parent.CloneAsNavListMovable();
+      NavigatorNavListMovable ret = this.parent.CloneAsNavListMovable();
       ret.currentAncestry = this.ancestry.Copy();
       return ret;
     }
@@ -200,12 +200,12 @@ namespace Intel.DAL.Common.IState.Car
 
     public IEnumerator<IStateNav> GetEnumerator()
     {
-      return ((IEnumerable<IStateNav>)this.CreateIteratorAt(0)).GetEnumerator();
+      return this.CreateIteratorAt(0).GetEnumerator();
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-      return ((IEnumerable<IStateNav>)this.CreateIteratorAt(0)).GetEnumerator();
+      return this.CreateIteratorAt(0).GetEnumerator();
     }
 
     public IStateNavList Select(IStatePredicate predicate, int startIndex, int endIndex)

@@ -356,7 +356,6 @@ namespace Intel.DAL.Common.IState.Car
                     }
                     catch
                     {
-                        index = index - 1 + 1;
                     }
                 }
             }
@@ -374,7 +373,6 @@ namespace Intel.DAL.Common.IState.Car
                     }
                     catch
                     {
-                        index = index - 1 + 1;
                     }
                 }
             }
@@ -427,7 +425,6 @@ namespace Intel.DAL.Common.IState.Car
                         }
                     } catch 
                     {
-                        index = index-1+1;
                     }
                 }
             }
@@ -442,7 +439,6 @@ namespace Intel.DAL.Common.IState.Car
                         }
                     } catch
                     {
-                        index = index-1+1;
                     }
                 }
             }
@@ -465,7 +461,6 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 catch
                 {
-                    index = index - 1 + 1;
                 }
             }
             return -1;
@@ -485,7 +480,6 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 catch
                 {
-                    index = index - 1 + 1;
                 }
             }
             return -1;
@@ -507,7 +501,6 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 catch
                 {
-                    index = index - 1 + 1;
                 }
             }
             return -1;
@@ -528,7 +521,6 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 catch
                 {
-                    index = index - 1 + 1;
                 }
             }
             return -1;
@@ -552,7 +544,6 @@ namespace Intel.DAL.Common.IState.Car
                 }
                 catch
                 {
-                    index = index - 1 + 1;
                 }
             }
             return indices;
@@ -651,7 +642,7 @@ namespace Intel.DAL.Common.IState.Car
                             indices.Add(index);
                         } }
                     catch 
-                    { index = index - 1 + 1; 
+                    {
                     }
                 }
             }
@@ -665,7 +656,6 @@ namespace Intel.DAL.Common.IState.Car
                         indices.Add(index);
                     } }
                     catch {
-                        index = index-1+1;
                     }
                 }
             }

@@ -830,7 +830,6 @@ namespace Intel.DAL.Common.IState.Car {
                     var cont = currentBinding.Data;
                     long absOffset = offset + this.currentOffset + this.currentBinding.Offset + (currentDistribution == null ? 0 : currentDistribution.First);
                     int matchSize = match.BitSize;
-                    var children = currentShell.ShellVertex.Children; int childrenCount = children.Count;
                     if (mask != null) {
                         throw new NotImplementedException("not supporting masks quite yet");
                     }
@@ -894,7 +893,6 @@ namespace Intel.DAL.Common.IState.Car {
                     var cont = currentBinding.Data;
                     long absOffset = offset + this.currentOffset + this.currentBinding.Offset + (currentDistribution == null ? 0 : currentDistribution.First);
                     int matchSize = match.BitSize;
-                    var children = currentShell.ShellVertex.Children; int childrenCount = children.Count;
                     if (mask == null) {
                         foreach (var c in currentShell.ShellVertex.Children) {
                             if (c.OffsetIntoParent >= 0) {
@@ -1517,7 +1515,7 @@ namespace Intel.DAL.Common.IState.Car {
             if (worker.Container != null) {
                 BitData valueBitData = null;
                 try {
-                    valueBitData = worker.Read() is BitData ? (BitData)worker.Read() : null;
+                    valueBitData = worker.Read() as BitData;
                 }
                 catch { valueBitData = null; } // node couldn't read, well fine that happens....
                 if (valueBitData != null) {
