@@ -3,7 +3,7 @@ using System;
 namespace Intel.DAL.Common.IState
 {
     /// <summary>
-    /// The comparison operators of the state navigation language, each also under the other names its callers use.
+    /// The comparison operators of the state navigation language: the parser names (binop_eq2, ...) and their descriptive aliases (Equals, ...).
     /// </summary>
     public enum ESnlBinaryOperator
     {

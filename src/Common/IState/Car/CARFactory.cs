@@ -260,11 +260,11 @@ namespace Intel.DAL.Common.IState.Car
 				throw new Exception("trying to map a child which has no size");
 			}
 
-			int childInstancesCount = child.Properties.BitIndices.Count;
+			int childSize = child.Properties.BitIndices.Count;
 
-			if (childInstancesCount != map2Parent.Count)
+			if (childSize != map2Parent.Count)
 			{
-				throw new Exception("child bitIndices count " + childInstancesCount + " != bit count in the map " + map2Parent.Count);
+				throw new Exception("child bitIndices count " + childSize + " != bit count in the map " + map2Parent.Count);
 			}
 
 			// Optimization:

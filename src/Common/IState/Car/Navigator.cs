@@ -611,7 +611,7 @@ namespace Intel.DAL.Common.IState.Car {
 
         public IStateNav FindFirstDown(ISnlNodeInfo nodesToFind, string slice, ISnlToken[] predicate,
                                        ISnlDownOptions down) {
-            List<IStateNav> res = default(List<IStateNav>);
+            List<IStateNav> res;
             //
             // handle the basic case (for match predicate requiring match of ALL criteria (that instance is populated)
             // this is not typical of the real use case, where this function is looking for the things that mightExist.
